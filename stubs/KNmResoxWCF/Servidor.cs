@@ -94,7 +94,8 @@ namespace KNmResoxWCF
                 }
                 catch (Exception)
                 {
-                    // Fin de la conexion: el cliente la cerro, o se supero el tiempo de inactividad.
+                    // Se supero el tiempo de inactividad, o el cliente corto: se aborta la conexion.
+                    socket.LingerState = new LingerOption(true, 0);
                 }
             }
         }
