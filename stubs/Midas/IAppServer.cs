@@ -1,6 +1,5 @@
 // Stand-in for the IAppServer interface of Borland's MIDAS type library (midas.dll),
 // which Delphi clients call on their app server; it holds just the members KNmResox implements.
-using System;
 
 namespace Midas
 {
