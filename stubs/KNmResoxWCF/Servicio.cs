@@ -1,9 +1,11 @@
 // Stand-in for the service of the Kactus app server behind IKNmResoxWCF: plain, in memory, and
 // computed from what it receives. Provider data is shared by all connections, so that it outlives
-// a reconnect; the company belongs to the connection, the WCF session.
+// a reconnect; the company belongs to the connection, the WCF session. Demora (ms) holds back the
+// answer of the calls that change data, after they are done, as a slow server does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using KNmResoxBD.ServiceReference;
 
 namespace KNmResoxWCF
@@ -12,6 +14,7 @@ namespace KNmResoxWCF
     {
         static Dictionary<string, List<object>> registros = new Dictionary<string, List<object>>();
         static Dictionary<string, object> parametros = new Dictionary<string, object>();
+        public static int Demora;
         object empresa;
         List<string> salidas = new List<string>();
 
@@ -23,6 +26,7 @@ namespace KNmResoxWCF
                     registros[ProviderName] = new List<object>();
                 registros[ProviderName].AddRange(Delta as object[] ?? new object[] { Delta });
             }
+            Thread.Sleep(Demora);
             ErrorCount = 0;
             return null;
         }
@@ -127,6 +131,7 @@ namespace KNmResoxWCF
                 return 1;
             }
             pDataOUT = new object[] { sql };
+            Thread.Sleep(Demora);
             return 0;
         }
 

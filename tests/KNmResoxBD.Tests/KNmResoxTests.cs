@@ -1,7 +1,9 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using System.Threading;
 using KNmResoxBD;
 using KNmResoxWCF;
@@ -22,6 +24,14 @@ namespace KNmResoxBD.Tests
             string error;
             kactus.ProgramLogin(new object[] { programa }, out datos, out error);
             return kactus;
+        }
+
+        // La respuesta se espera un segundo, y el servidor la demora mas: la llamada vence.
+        static void Vencer(KNmResox kactus)
+        {
+            IContextChannel canal = (IContextChannel)typeof(KNmResox).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kactus);
+            canal.OperationTimeout = TimeSpan.FromSeconds(1);
+            Servicio.Demora = 1500;
         }
 
         [Fact]
@@ -56,6 +66,17 @@ namespace KNmResoxBD.Tests
             Assert.Equal(3, registros);
             Assert.Equal(new object[] { "a", "b" }, appServer.AS_GetRecords("Registros", 2, out registros, 0, null, ref parametros, ref ownerData));
             Assert.Equal(2, registros);
+
+            Vencer((KNmResox)appServer);
+            try
+            {
+                Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("Registros", new object[] { "d" }, 0, out errores, ref ownerData));
+            }
+            finally
+            {
+                Servicio.Demora = 0;
+            }
+            Assert.Equal(new object[] { "a", "b", "c", "d" }, appServer.AS_GetRecords("Registros", -1, out registros, 0, null, ref parametros, ref ownerData));
         }
 
         [Fact]
@@ -101,6 +122,16 @@ namespace KNmResoxBD.Tests
             kactus.AsignaEmpresa(new object[] { "EMP01" });
             kactus.BuscarPathProgramaArreglo(new object[] { "NM001", "NM002" }, "/p", "A", "U1", out salida);
             Assert.Equal(new object[] { "EMP01\\NM001.exe /p", "EMP01\\NM002.exe /p" }, salida);
+
+            Vencer(kactus);
+            try
+            {
+                Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "UPDATE NOMINA" }, out salida, out error));
+            }
+            finally
+            {
+                Servicio.Demora = 0;
+            }
         }
 
         [Fact]

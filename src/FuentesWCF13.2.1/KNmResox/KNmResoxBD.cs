@@ -68,13 +68,9 @@ namespace KNmResoxBD
                     return DBNull.Value;
                 return result;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
-                this.InicializaServer();
-                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                    return DBNull.Value;
-                return result;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -514,16 +510,9 @@ namespace KNmResoxBD
 
                 return result;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
-                this.InicializaServer();
-                object[] o = (object[])pDataIN;
-                object[] _DataOUT;
-
-                int result = com.EjecutarSQL(o, out _DataOUT, out pStError);
-                pDataOUT = _DataOUT;
-
-                return result;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
