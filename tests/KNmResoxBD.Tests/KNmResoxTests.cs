@@ -27,11 +27,19 @@ namespace KNmResoxBD.Tests
         }
 
         // La respuesta se espera un segundo, y el servidor la demora mas: la llamada vence.
-        static void Vencer(KNmResox kactus)
+        static void Vencer(KNmResox kactus, Action llamada)
         {
             IContextChannel canal = (IContextChannel)typeof(KNmResox).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kactus);
             canal.OperationTimeout = TimeSpan.FromSeconds(1);
             Servicio.Demora = 1500;
+            try
+            {
+                Assert.Throws<COMException>(llamada);
+            }
+            finally
+            {
+                Servicio.Demora = 0;
+            }
         }
 
         [Fact]
@@ -67,15 +75,7 @@ namespace KNmResoxBD.Tests
             Assert.Equal(new object[] { "a", "b" }, appServer.AS_GetRecords("Registros", 2, out registros, 0, null, ref parametros, ref ownerData));
             Assert.Equal(2, registros);
 
-            Vencer((KNmResox)appServer);
-            try
-            {
-                Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("Registros", new object[] { "d" }, 0, out errores, ref ownerData));
-            }
-            finally
-            {
-                Servicio.Demora = 0;
-            }
+            Vencer((KNmResox)appServer, () => appServer.AS_ApplyUpdates("Registros", new object[] { "d" }, 0, out errores, ref ownerData));
             Assert.Equal(new object[] { "a", "b", "c", "d" }, appServer.AS_GetRecords("Registros", -1, out registros, 0, null, ref parametros, ref ownerData));
         }
 
@@ -123,15 +123,7 @@ namespace KNmResoxBD.Tests
             kactus.BuscarPathProgramaArreglo(new object[] { "NM001", "NM002" }, "/p", "A", "U1", out salida);
             Assert.Equal(new object[] { "EMP01\\NM001.exe /p", "EMP01\\NM002.exe /p" }, salida);
 
-            Vencer(kactus);
-            try
-            {
-                Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "UPDATE NOMINA" }, out salida, out error));
-            }
-            finally
-            {
-                Servicio.Demora = 0;
-            }
+            Vencer(kactus, () => kactus.EjecutarSQL(new object[] { "UPDATE NOMINA" }, out salida, out error));
         }
 
         [Fact]
