@@ -26,12 +26,12 @@ namespace KNmResoxBD.Tests
             return kactus;
         }
 
-        // La respuesta se espera un segundo, y el servidor la demora mas: la llamada vence.
+        // La respuesta se espera un segundo, y el servidor la demora tres: la llamada vence aun en una maquina cargada.
         static void Vencer(KNmResox kactus, Action llamada)
         {
             IContextChannel canal = (IContextChannel)typeof(KNmResox).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kactus);
             canal.OperationTimeout = TimeSpan.FromSeconds(1);
-            Servicio.Demora = 1500;
+            Servicio.Demora = 3000;
             try
             {
                 Assert.Throws<COMException>(llamada);
