@@ -7,7 +7,7 @@ namespace KNmResoxBD
 
     public interface IKNmResox
     {
-        void Set_Appserver(String valueA, string valueB);
+        void Set_Appserver(String host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
         int Generic(object pDataIN, out object pDataOUT);

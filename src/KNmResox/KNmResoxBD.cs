@@ -15,8 +15,8 @@ namespace KNmResoxBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -25,19 +25,19 @@ namespace KNmResoxBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)//Si se conoce el codigo del programa,la hora de la BD,y demas informacion 
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(String valueA, string valueB)
+        public void Set_Appserver(String host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            com = new ServiceWrapper<IKNmResoxWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmResoxWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
