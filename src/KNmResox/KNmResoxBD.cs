@@ -143,13 +143,9 @@ namespace KNmResoxBD
             }
 
 
-            object g_DataOUT;
-
-
             try
             {
-                g_DataOUT = this.com.AS_DataRequest(ProviderName, o);
-                return g_DataOUT;
+                return this.com.AS_DataRequest(ProviderName, o);
             }
             catch (FaultException e)
             {
@@ -158,8 +154,7 @@ namespace KNmResoxBD
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                g_DataOUT = com.AS_DataRequest(ProviderName, o);
-                return g_DataOUT;
+                return com.AS_DataRequest(ProviderName, o);
 
             }
             catch (System.TimeoutException e)
@@ -436,8 +431,7 @@ namespace KNmResoxBD
             try
             {
                 object[] o = (object[])pDataIN;
-                int result = com.GenerarRMT(o);
-                return result;
+                return com.GenerarRMT(o);
             }
             catch (FaultException e)
             {
